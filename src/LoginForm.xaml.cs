@@ -60,12 +60,17 @@ namespace GaldeVik.Windows
                 try
                 {
                     HostNameResponse response = JsonConvert.DeserializeObject<HostNameResponse>(result);
+                    if (response == null || response.CanonicalHostName == null)
+                    {
+                        Dispatcher.BeginInvoke(new Action(WebsiteUnavailable));
+                        return;
+                    }
                     UserUrl = response.CanonicalHostName;
                 }
-                catch (JsonReaderException)
+                catch (JsonException)
                 {
-                    // A reply that is not valid JSON is reported as an unreachable site, while a
-                    // failed request counts as an invalid address.
+                    // A reply that is empty, not valid JSON or JSON of another shape is reported as an
+                    // unreachable site, while a failed request counts as an invalid address.
                     Dispatcher.BeginInvoke(new Action(WebsiteUnavailable));
                     return;
                 }
